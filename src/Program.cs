@@ -1,0 +1,122 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.IO;
+
+namespace SteamApiApp
+{
+    class Program
+    {
+        private static string _steamId = "";
+        private static string _apiKey = "";
+
+        public static string apiKey
+        {
+            get
+            {
+                return _apiKey;
+            }
+            set
+            {
+                _apiKey = value;
+            }
+        }
+
+        public static string steamId
+        {
+            get
+            {
+                return _steamId;
+            }
+            set
+            {
+                _steamId = value;
+            }
+        }
+
+        private static void Start()
+        {
+            Console.Write("Enter your SteamID:");
+
+            steamId = Console.ReadLine();
+
+            Console.Write("Enter your Steam API Key:");
+
+            apiKey = Console.ReadLine();
+
+            Console.WriteLine();
+            Console.WriteLine("SteamId: " + steamId);
+            Console.WriteLine("API Key: " + apiKey);
+            Console.WriteLine();
+            Console.WriteLine();
+
+            Console.WriteLine("////////////////////////////////////");
+
+            // Make HTTP request and pipe in to string data
+            var request = (HttpWebRequest)WebRequest.Create("https://api.steampowered.com/IPlayerService/GetOwnedGames/v1/?key=" + _apiKey + "&steamid=" + steamId + "&include_appinfo=true");
+
+            request.Method = "GET";
+            HttpWebResponse response = null;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (System.Net.WebException)
+            {
+                Console.WriteLine("Incorrect Details");
+
+                // Any WebException, such as a rejected key or ID or a network failure, shows the
+                // prompts again. The return stops this failed call from reading a null response.
+                Start();
+
+                return;
+            }
+
+            string apiResponse = null;
+
+            using (Stream stream = response.GetResponseStream())
+            {
+                StreamReader sr = new StreamReader(stream);
+                apiResponse = sr.ReadToEnd();
+                sr.Close();
+            }
+
+            // Parse JSON
+
+            var jo = JObject.Parse(apiResponse);
+
+            Dictionary<string, int> games = new Dictionary<string, int>();
+
+            // If the response has no "games" entry, the indexer yields null and this loop throws.
+            foreach (var c in jo["response"]["games"])
+            {
+                // playtime_forever is in minutes, and integer division truncates to whole hours,
+                // so 119 shows as 1 and 59 as 0. Add throws ArgumentException if two games share a
+                // name.
+                games.Add((string)c["name"], (int)c["playtime_forever"] / 60);
+            }
+
+            // Orderby is stable, so games with equal hours keep the dictionary's enumeration
+            // order.
+            var results = from entry in games orderby entry.Value descending select entry;
+
+            foreach (var i in results)
+            {
+                Console.WriteLine("{0}: Hours: {1}", i.Key, i.Value);
+            }
+
+            Console.WriteLine("////////////////////////////////////");
+
+            // Waits for input so the listing stays on screen before the program exits.
+            Console.Read();
+        }
+
+        static void Main(string[] args)
+        {
+            Start();
+        }
+    }
+}
