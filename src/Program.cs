@@ -12,6 +12,7 @@ namespace SteamApiApp
     {
         private static string _steamId = "";
         private static string _apiKey = "";
+        private static string _apiUrl = Environment.GetEnvironmentVariable("STEAM_API_URL") ?? "https://api.steampowered.com";
 
         public static string apiKey
         {
@@ -56,7 +57,7 @@ namespace SteamApiApp
             Console.WriteLine("////////////////////////////////////");
 
             // Make HTTP request and pipe in to string data
-            var request = (HttpWebRequest)WebRequest.Create("https://api.steampowered.com/IPlayerService/GetOwnedGames/v1/?key=" + _apiKey + "&steamid=" + steamId + "&include_appinfo=true");
+            var request = (HttpWebRequest)WebRequest.Create(_apiUrl + "/IPlayerService/GetOwnedGames/v1/?key=" + _apiKey + "&steamid=" + steamId + "&include_appinfo=true");
 
             request.Method = "GET";
             HttpWebResponse response = null;
