@@ -89,18 +89,17 @@ namespace SteamApiApp
 
             var jo = JObject.Parse(apiResponse);
 
-            Dictionary<string, int> games = new Dictionary<string, int>();
+            List<KeyValuePair<string, int>> games = new List<KeyValuePair<string, int>>();
 
-            // If the response has no "games" entry, the indexer yields null and this loop throws.
-            foreach (var c in jo["response"]["games"])
+            // A response with no "games" entry lists no games.
+            foreach (var c in jo["response"]["games"] ?? new JArray())
             {
                 // playtime_forever is in minutes, and integer division truncates to whole hours,
-                // so 119 shows as 1 and 59 as 0. Add throws ArgumentException if two games share a
-                // name.
-                games.Add((string)c["name"], (int)c["playtime_forever"] / 60);
+                // so 119 shows as 1 and 59 as 0. Games that share a name are each listed.
+                games.Add(new KeyValuePair<string, int>((string)c["name"], (int)c["playtime_forever"] / 60));
             }
 
-            // Orderby is stable, so games with equal hours keep the dictionary's enumeration
+            // Orderby is stable, so games with equal hours keep the response's
             // order.
             var results = from entry in games orderby entry.Value descending select entry;
 

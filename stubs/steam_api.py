@@ -19,7 +19,7 @@ class Handler(BaseHTTPRequestHandler):
             return self.send_error(403)
         if games is None:
             return self.send_error(400)
-        body = json.dumps({"response": {"game_count": len(games), "games": games}}).encode()
+        body = json.dumps({"response": {"game_count": len(games), "games": games} if games else {}}).encode()
         self.send_response(200)
         self.send_header("Content-Type", "application/json")
         self.send_header("Content-Length", str(len(body)))

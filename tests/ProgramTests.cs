@@ -11,7 +11,7 @@ namespace SteamApiApp.Tests
         private const string _details = "76561198000000001\n0123456789ABCDEF0123456789ABCDEF\n";
 
         private static readonly string _listing = string.Join(Environment.NewLine,
-            "Alpha Quest: Hours: 20", "Beta Racer: Hours: 1", "Gamma Puzzle: Hours: 0");
+            "Alpha Quest: Hours: 20", "Beta Racer: Hours: 3", "Beta Racer: Hours: 1", "Gamma Puzzle: Hours: 0");
 
         // Runs the program's entry point against the stand-in API, typing the given input.
         private static string Run(string input)
@@ -39,6 +39,9 @@ namespace SteamApiApp.Tests
         public void ListsOwnedGamesByWholeHoursMostFirst()
         {
             Assert.Contains(_listing, Run(_details));
+
+            var rule = "////////////////////////////////////" + Environment.NewLine;
+            Assert.Contains(rule + rule, Run("76561198000000002\n0123456789ABCDEF0123456789ABCDEF\n"));
         }
 
         [Fact]
